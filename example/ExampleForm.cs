@@ -97,7 +97,6 @@ namespace CustomControls.Example
             Place(combo, 430, 115, 200, 24);
 
             hkCollapsePanel collapse = new hkCollapsePanel();
-            collapse.BorderStyle = BorderStyle.FixedSingle;
             GroupBox group = new GroupBox();
             group.Text = "      hkCollapsePanel";
             group.Controls.Add(new Label() { Text = "collapsible content", Location = new Point(10, 25), AutoSize = true });

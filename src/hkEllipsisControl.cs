@@ -191,6 +191,11 @@ namespace CustomControls
             }
             set
             {
+                if (m_toolTip == null)
+                {
+                    m_toolTip = new ToolTip();
+                }
+                m_toolTip.SetToolTip(this.ChildControl, value);
             }
         }
 

@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing;
+using System.Reflection;
 
 namespace CustomControls
 {
@@ -22,6 +23,17 @@ namespace CustomControls
             : base()
         {
             InitializeComponent();
+            // Mono scrolls only the inner window that paints the items, so its scroll bars
+            // invalidate the view to lay out the controls again.
+            foreach (string name in new string[] { "h_scroll", "v_scroll" })
+            {
+                FieldInfo field = typeof(ListView).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+                ScrollBar bar = field == null ? null : field.GetValue(this) as ScrollBar;
+                if (bar != null)
+                {
+                    bar.ValueChanged += delegate { Invalidate(); };
+                }
+            }
         }
 
         /// <summary>
@@ -253,6 +265,20 @@ namespace CustomControls
             }
         }
 
+        // Under Mono the items are painted by an inner window, so the view itself gets WM_PAINT,
+        // and its controls their places, only when it is invalidated.
+        protected override void OnLayout(LayoutEventArgs levent)
+        {
+            base.OnLayout(levent);
+            Invalidate();
+        }
+
+        protected override void OnColumnWidthChanged(ColumnWidthChangedEventArgs e)
+        {
+            base.OnColumnWidthChanged(e);
+            Invalidate();
+        }
+
         // To test out our grid
         //
         public void SetupSampleGrid()
@@ -270,10 +296,10 @@ namespace CustomControls
             GridLines = true;
 
             Columns.AddRange(new System.Windows.Forms.ColumnHeader[] { 
-                new ColumnHeader("Node Name"), 
-                new ColumnHeader("Type"), 
-                new ColumnHeader("Weight Type"), 
-                new ColumnHeader("Weight") });
+                new ColumnHeader() { Text = "Node Name" }, 
+                new ColumnHeader() { Text = "Type" }, 
+                new ColumnHeader() { Text = "Weight Type" }, 
+                new ColumnHeader() { Text = "Weight" } });
 
             Items.Add("item1");
             Items.Add("item2");

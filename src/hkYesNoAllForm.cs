@@ -56,6 +56,8 @@ namespace CustomControls
 		public hkYesNoAllForm(string title, string text)
 		{
 			InitializeComponent();
+			// The form sees keys before its buttons, so Escape reaches OnKeyDown.
+			KeyPreview = true;
 
 			Text = title;
 			label1.Text = text;
