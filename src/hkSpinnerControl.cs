@@ -1056,9 +1056,10 @@ namespace CustomControls
                 // Controls[0] is the dummy brought to front in the constructor; with Width 100 and
                 // a 17-pixel dummy the bar spans 82 pixels, and value 2.5 in 0..10 fills 20 of
                 // them.
-                int totalWidth = Width - dummySize - 1;
+                int totalWidth = ClientSize.Width - dummySize - 1;
                 int filled = (int)(percent * totalWidth);
 
+                // The client area is used, since under Mono the border lies outside it.
                 // Drawn straight onto the window outside a paint pass, so it is repeated after
                 // each paint and value change. The filled part is an orange strip 2 pixels high;
                 // the rest gets a white line above a line in the panel colour along the bottom
@@ -1067,9 +1068,9 @@ namespace CustomControls
                 Brush orangeBrush = new SolidBrush(Color.Orange);
                 Brush whiteBrush = new SolidBrush(Color.White);
                 Brush panelBrush = new SolidBrush(Color.FromArgb(127, 157, 185));
-                g.FillRectangle(orangeBrush, 1, Height - 2, filled - 1, 2);
-                g.FillRectangle(whiteBrush, filled + 1, Height - 2, totalWidth - filled - 1, 1);
-                g.FillRectangle(panelBrush, filled + 1, Height - 1, totalWidth - filled - 1, 1);
+                g.FillRectangle(orangeBrush, 1, ClientSize.Height - 2, filled - 1, 2);
+                g.FillRectangle(whiteBrush, filled + 1, ClientSize.Height - 2, totalWidth - filled - 1, 1);
+                g.FillRectangle(panelBrush, filled + 1, ClientSize.Height - 1, totalWidth - filled - 1, 1);
                 g.Dispose();
                 orangeBrush.Dispose();
                 whiteBrush.Dispose();
