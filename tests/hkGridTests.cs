@@ -57,7 +57,8 @@ namespace CustomControls.Tests
             Assert.IsTrue(check.Checked);
             Assert.AreEqual(Color.FromArgb(210, 230, 255), box.BackColor);
         }
-            bool Press(int key)
+
+        bool Press(int key)
         {
             Message m = Message.Create(m_grid.Handle, 0x100, (IntPtr)key, IntPtr.Zero);
             return m_grid.PreFilterMessage(ref m);
