@@ -29,8 +29,9 @@ namespace CustomControls.Tests
         {
             return delegate
             {
-                Rectangle r = bounds == null ? control().ClientRectangle : bounds();
-                Point p = control().PointToScreen(new Point(r.X + r.Width / 2, r.Y + r.Height / 2));
+                Control c = control();
+                Rectangle r = bounds == null ? c.ClientRectangle : bounds();
+                Point p = c.PointToScreen(new Point(r.X + r.Width / 2, r.Y + r.Height / 2));
                 string down = modifiers == "" ? "" : " keydown " + modifiers;
                 string up = modifiers == "" ? "" : " keyup " + modifiers;
                 Process.Start("xdotool", "mousemove " + p.X + " " + p.Y + down + " click 1" + up);
