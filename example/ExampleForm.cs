@@ -110,8 +110,8 @@ namespace CustomControls.Example
             tree.Nodes.Add("Bob");
             tree.Nodes.Add("Avocado");
             tree.Nodes.Add("Greyed").ForeColor = Color.Gray;
-            tree.AfterSelect += delegate { Report("tree: " + tree.SelectedNodes.Count + " selected"); };
-            tree.NodeMouseClick += delegate { Report("tree: " + tree.SelectedNodes.Count + " selected"); };
+            tree.MouseUp += delegate { Report("tree: " + tree.SelectedNodes.Count + " selected"); };
+            tree.KeyUp += delegate { Report("tree: " + tree.SelectedNodes.Count + " selected"); };
             Place(tree, 10, 230, 150, 370);
 
             hkListView list = new hkListView();

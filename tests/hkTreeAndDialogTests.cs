@@ -59,14 +59,14 @@ namespace CustomControls.Tests
             string[] seen = new string[3];
             Drive(Form,
                 ClickNode(0),
-                ClickNode(2, "ctrl"),
                 ClickNode(3, "ctrl"),
-                delegate { seen[0] = Selected() + (Lit(0) && Lit(2) && !Lit(1) ? " lit" : ""); },
+                ClickNode(2, "ctrl"),
+                delegate { seen[0] = Selected() + (Lit(0) && Lit(2) && !Lit(1) ? " lit, " : ", ") + Form.Status.Text; },
                 ClickNode(0, "ctrl"),
                 delegate { seen[1] = Selected() + (Lit(0) ? " lit" : ""); },
                 ClickNode(1),
                 delegate { seen[2] = Selected() + (Lit(2) ? " lit" : ""); });
-            Assert.AreEqual(new[] { "Apple,Avocado lit", "Avocado", "Bob" }, seen);
+            Assert.AreEqual(new[] { "Apple,Avocado lit, tree: 2 selected", "Avocado", "Bob" }, seen);
             Assert.AreEqual(Color.Gray, m_tree.Nodes[3].ForeColor);
             Assert.AreEqual("tree: 1 selected", Form.Status.Text);
         }
@@ -77,13 +77,15 @@ namespace CustomControls.Tests
             string[] seen = new string[4];
             Drive(Form,
                 ClickNode(0),
+                ClickNode(2, "ctrl"),
+                ClickNode(1, "ctrl"),
                 Key("type a"),
-                delegate { seen[0] = Selected(); },
+                delegate { seen[0] = Selected() + ", " + Form.Status.Text; },
                 Key("type a"),
                 delegate { seen[1] = Selected() + (Lit(0) && !Lit(2) ? " lit" : ""); },
                 Key("type b"),
                 delegate { seen[2] = Selected(); m_tree.HiliteNodes(false); seen[3] = Selected() + (Lit(1) ? " lit" : ""); });
-            Assert.AreEqual(new[] { "Avocado", "Apple lit", "Bob", "Bob" }, seen);
+            Assert.AreEqual(new[] { "Avocado, tree: 1 selected", "Apple lit", "Bob", "Bob" }, seen);
         }
 
         [Test]
