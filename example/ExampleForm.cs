@@ -102,7 +102,6 @@ namespace CustomControls.Example
             group.Controls.Add(new Label() { Text = "collapsible content", Location = new Point(10, 25), AutoSize = true });
             collapse.Controls.Add(group);
             Place(collapse, 640, 115, 250, 100);
-            collapse.Collapsed = false;
             collapse.ButtonPressed += delegate { Report("collapsed: " + collapse.Collapsed); };
 
             hkMultiSelectTreeView tree = new hkMultiSelectTreeView();

@@ -68,7 +68,7 @@ namespace CustomControls
             ExpandCollapseButton = new Button();
             ExpandCollapseButton.Text = "";
             ExpandCollapseButton.ImageList = imageList1;
-            ExpandCollapseButton.ImageIndex = 1;
+            ExpandCollapseButton.ImageIndex = 0;
             // The foreground matches the background, so any text stays invisible and only the
             // image shows the state.
             ExpandCollapseButton.BackColor = Color.FromArgb(224, 224, 224);

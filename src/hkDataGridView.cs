@@ -44,8 +44,8 @@ namespace CustomControls
             AllowUserToResizeColumns = false;
             AllowUserToResizeRows = false;
             ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.DisableResizing;
-            // From here on, every message the application's message loop dispatches, on any form,
-            // passes through PreFilterMessage first.
+            // From here on until Dispose, every message the application's message loop dispatches,
+            // on any form, passes through PreFilterMessage first.
             Application.AddMessageFilter(this);
         }
 
@@ -55,6 +55,7 @@ namespace CustomControls
             {
                 components.Dispose();
             }
+            Application.RemoveMessageFilter(this);
             base.Dispose(disposing);
         }
 
@@ -411,12 +412,12 @@ namespace CustomControls
                     {
                         // Clip the rect to the cell bounds 'cause sometime Win7 allows cell rect to
                         // go off to the rside of the dgv.
-                        if (rect.Width < this.Columns[ci.Col].Width)
+                        if (rect.Width != this.Columns[ci.Col].Width)
                         {
                             if (rect.X < 0)                                { rect.X = 0; }
                             if (rect.Width > this.Columns[ci.Col].Width)   { rect.Width  = this.Columns[ci.Col].Width; }
                         }
-                        if (Rows[ci.Row].Height > rect.Height)
+                        if (Rows[ci.Row].Height != rect.Height)
                         {
                             if (rect.Y < 0)                                { rect.Y = 0; }
                             if (rect.Height > Rows[ci.Row].Height)         { rect.Height = Rows[ci.Row].Height; }

@@ -41,12 +41,15 @@ namespace CustomControls
         protected override void OnPaint(PaintEventArgs pe)
         {
             // The brush rectangle spans the full client size, so the gradient stretches over the
-            // whole height whatever size the control is.
-            LinearGradientBrush br = new LinearGradientBrush(
-                new RectangleF(0,0,ClientRectangle.Width,ClientRectangle.Height),
-                FirstColor, SecondColor, LinearGradientMode.Vertical );
-            pe.Graphics.FillRectangle( br, ClientRectangle );
-            br.Dispose();
+            // whole height whatever size the control is; an empty client area has nothing to fill.
+            if (ClientRectangle.Width > 0 && ClientRectangle.Height > 0)
+            {
+                LinearGradientBrush br = new LinearGradientBrush(
+                    new RectangleF(0,0,ClientRectangle.Width,ClientRectangle.Height),
+                    FirstColor, SecondColor, LinearGradientMode.Vertical );
+                pe.Graphics.FillRectangle( br, ClientRectangle );
+                br.Dispose();
+            }
 
             base.OnPaint (pe);
         }

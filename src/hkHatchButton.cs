@@ -66,6 +66,7 @@ namespace CustomControls
                 // A 50 percent hatch of the two greys.
                 HatchBrush hb = new HatchBrush(HatchStyle.Percent50, light, dark);
                 g.FillRectangle(hb, 0, 0, 100, 25);
+                hb.Dispose();
                 g.Dispose();
             }
 

@@ -208,9 +208,12 @@ namespace CustomControls
             {
                 // Works the same in both modes. The passed list itself becomes the store, not a
                 // copy, so later changes the caller makes to it show up in SelectedNodes; passing
-                // null leaves the selection empty.
+                // null leaves the selection empty; passing the store itself back keeps its nodes.
                 HiliteNodes(m_selectedNodes, false);
-                m_selectedNodes.Clear();
+                if (value != m_selectedNodes)
+                {
+                    m_selectedNodes.Clear();
+                }
                 if (value != null)
                 {
                     m_selectedNodes = value;

@@ -13,6 +13,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -1112,7 +1113,7 @@ namespace CustomControls
             {
                 // Places are counted from the decimal text; 0.125 shown with 2 places gets 3, and
                 // a value needing 10 or more places leaves DecimalPlaces unchanged.
-                string str = val.ToString();
+                string str = val.ToString(CultureInfo.InvariantCulture);
                 int loc = str.IndexOf('.');
                 if (loc >= 0)
                 {

@@ -111,6 +111,8 @@ namespace CustomControls.Tests
             Bitmap bmp = Snap(gradient);
             Assert.Less(Distance(bmp.GetPixel(5, 0), Color.White), 20);
             Assert.Less(Distance(bmp.GetPixel(5, gradient.Height - 1), Color.SteelBlue), 20);
+            gradient.Height = 0;
+            Call(gradient, "OnPaint", new PaintEventArgs(Graphics.FromImage(bmp), Rectangle.Empty));
         }
 
         [Test]

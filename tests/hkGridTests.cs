@@ -36,12 +36,28 @@ namespace CustomControls.Tests
             return new Rectangle(r.X + m_grid.Left, r.Y + m_grid.Top, r.Width - 1, r.Height - 1);
         }
 
+        /// <summary>
+        /// Counts the messages the application's filter hands the grid.
+        /// </summary>
+        class CountingGrid : hkDataGridView, IMessageFilter
+        {
+            public int Seen;
+
+            bool IMessageFilter.PreFilterMessage(ref Message m)
+            {
+                Seen++;
+                return PreFilterMessage(ref m);
+            }
+        }
+
         [Test]
         public void GridHostsControlsAndKeysMoveThroughThem()
         {
             Control box = m_grid.GetControl(1, 1);
             CheckBox check = (CheckBox)m_grid.GetControl(1, 2);
             string[] seen = new string[5];
+            CountingGrid closed = new CountingGrid();
+            closed.Dispose();
             Drive(Form,
                 delegate { m_grid.MoveToCell(1, 1, true); },
                 Key("key Tab"),
@@ -56,6 +72,7 @@ namespace CustomControls.Tests
             Assert.AreEqual(new[] { "1,2 control", "1,3 control", "1,1 control", "placed", null }, seen);
             Assert.IsTrue(check.Checked);
             Assert.AreEqual(Color.FromArgb(210, 230, 255), box.BackColor);
+            Assert.AreEqual(0, closed.Seen);
         }
 
         bool Press(int key)

@@ -4,6 +4,8 @@
  */
 using System;
 using System.Drawing;
+using System.Globalization;
+using System.Threading;
 using System.Windows.Forms;
 using NUnit.Framework;
 
@@ -167,6 +169,11 @@ namespace CustomControls.Tests
             Assert.AreEqual(0.37m, m_spinner.Value);
             m_spinner.Value = 0.125m;
             Assert.AreEqual(3, m_spinner.DecimalPlaces);
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            m_spinner.Value = 0.1255m;
+            Thread.CurrentThread.CurrentCulture = culture;
+            Assert.AreEqual(4, m_spinner.DecimalPlaces);
         }
 
         [Test]

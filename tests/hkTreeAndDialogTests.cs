@@ -3,6 +3,7 @@
  * example's button and answered with real keys and clicks.
  */
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
@@ -69,6 +70,10 @@ namespace CustomControls.Tests
             Assert.AreEqual(new[] { "Apple,Avocado lit, tree: 2 selected", "Avocado", "Bob" }, seen);
             Assert.AreEqual(Color.Gray, m_tree.Nodes[3].ForeColor);
             Assert.AreEqual("tree: 1 selected", Form.Status.Text);
+            List<TreeNode> nodes = m_tree.SelectedNodes;
+            nodes.Add(m_tree.Nodes[0]);
+            m_tree.SelectedNodes = nodes;
+            Assert.AreEqual("Bob,Apple lit", Selected() + (Lit(0) ? " lit" : ""));
         }
 
         [Test]
