@@ -114,12 +114,12 @@ namespace CustomControls
 
         public decimal Minimum
         {
-            get { return m_nonConvertedMininum; }
+            get { return m_nonConvertedMinimum; }
             // Stores the hard lower limit unconverted and hands the base the scaled limit, so with
             // multiplier 10 a minimum of -5 becomes -50 in the base.
             set {
-                m_nonConvertedMininum = value;
-                base.Minimum = m_nonConvertedMininum * m_valueMultiplier; 
+                m_nonConvertedMinimum = value;
+                base.Minimum = m_nonConvertedMinimum * m_valueMultiplier; 
             }
         }
         public decimal Maximum
@@ -464,7 +464,7 @@ namespace CustomControls
         /// multiplied by m_valueMultiplier.
         /// </summary>
         private decimal m_nonConvertedValue;
-        private decimal m_nonConvertedMininum;
+        private decimal m_nonConvertedMinimum;
         private decimal m_nonConvertedMaximum = 1;
 
         protected decimal m_valueMultiplier = 1;
@@ -496,7 +496,7 @@ namespace CustomControls
                     // need to suppress the value changed event here.
                     m_suppressValueChanged = true;
                     base.Maximum = (m_nonConvertedMaximum * m_valueMultiplier);
-                    base.Minimum = (m_nonConvertedMininum * m_valueMultiplier);
+                    base.Minimum = (m_nonConvertedMinimum * m_valueMultiplier);
                     m_suppressValueChanged = false;
                     base.Value = (m_nonConvertedValue * m_valueMultiplier);
                     m_lastSetConvertedValue = base.Value;
@@ -690,7 +690,7 @@ namespace CustomControls
 
             // Up and right both raise the value and their effects add; with sens 35, moving 70
             // pixels up and 35 left gives +2 - 1 = +1 from the anchor value.
-            decimal newVal = m_mouseDownVal + (decimal)((m_mouseDownY - e.Y)) / sens + (decimal)(e.X - m_mouseDownX) / sens;
+            decimal newVal = m_mouseDownVal + (m_mouseDownY - e.Y) / sens + (e.X - m_mouseDownX) / sens;
 
             // Keep the value within the current range and re-anchor the drag at the limits
             if (newVal < m_currentMin)
@@ -716,8 +716,7 @@ namespace CustomControls
             DrawGraph();
 
             // Use hkScreenUtils to wrap the mouse position
-            Point screenMouse = new Point(e.X, e.Y);
-            screenMouse = PointToScreen(screenMouse);
+            Point screenMouse = PointToScreen(new Point(e.X, e.Y));
             // If the call returns true, the point it leaves in screenMouse is remembered in client
             // terms so its move event is skipped, and the anchor moves there so the jump adds
             // nothing to the value.
@@ -736,7 +735,7 @@ namespace CustomControls
         {
             // Swallowed here and never passed to the base handler; Alt is also the fine-drag
             // modifier.
-            if (e.KeyValue == 18) // alt
+            if (e.KeyCode == Keys.Menu) // alt
             {
                 e.Handled = true;
                 return;
@@ -744,7 +743,7 @@ namespace CustomControls
             base.OnKeyDown(e);
 
             // Try to move focus off of the control if enter has been pressed
-            if (e.KeyValue == 0xD && Parent != null)
+            if (e.KeyCode == Keys.Enter && Parent != null)
             {
                 // Give focus to the first ancestor that accepts it
                 bool found = false;
