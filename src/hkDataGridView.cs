@@ -107,8 +107,8 @@ namespace CustomControls
         {
             if (m_fixLastColumnOnFirstShow && this.Columns.Count > 0)
             {
-                int hScrollWidth = (m_useDummyScrollbar) ? m_dummyScrollBar.Width : 0;
-                int maxWidth     = Width - hScrollWidth;
+                int dummyScrollBarWidth = (m_useDummyScrollbar) ? m_dummyScrollBar.Width : 0;
+                int maxWidth     = Width - dummyScrollBarWidth;
                 int cidx         = Columns.Count - 1;
                 Rectangle rect   = this.GetColumnDisplayRectangle(cidx, false);
                 if (rect.X + rect.Width > maxWidth)
@@ -425,8 +425,8 @@ namespace CustomControls
 
                         rect.Width--; rect.Height--;    // this makes nicer borders sometimes
 
-                        Point pt = this.Location; // Add in the datagridview's coords to those we got from the dgv
-                        rect.Offset(pt.X, Location.Y);  // that would be in its own coord space (ie 0,0 upper-left)
+                        // Add in the datagridview's coords to those we got from the dgv
+                        rect.Offset(Location.X, Location.Y);  // that would be in its own coord space (ie 0,0 upper-left)
 
                         // If its got a docking style...
                         if (ci.Dock != DockStyle.None)
@@ -582,7 +582,7 @@ namespace CustomControls
                 }
             }
 
-            this.Rows.Add((object[])args);
+            this.Rows.Add(args);
         }
 
         void SetupSampleGrid()
@@ -658,7 +658,7 @@ namespace CustomControls
         {
             if (m.Msg == WM_KEYDOWN)
             {
-                if ((int)m.WParam == 9) // We got a Tab
+                if ((Keys)(int)m.WParam == Keys.Tab)
                 {
                     if (Focused)
                     {
@@ -695,17 +695,17 @@ namespace CustomControls
                         return true;
                     }
                 }
-                else if ((int)m.WParam == 34)   // Page-down
+                else if ((Keys)(int)m.WParam == Keys.PageDown)
                 {
                     // Consumed whenever a current cell is found, even when no other row qualifies
                     // and the move lands back on the starting cell.
                     return MoveToNextRow(false);
                 }
-                else if ((int)m.WParam == 33)   // Page-up
+                else if ((Keys)(int)m.WParam == Keys.PageUp)
                 {
                     return MoveToNextRow(true);
                 }
-                else if ((int)m.WParam == 13) // Enter...toggle checkboxes
+                else if ((Keys)(int)m.WParam == Keys.Enter) // toggle checkboxes
                 {
                     if (DoWeHaveTheFocus())
                     {
@@ -726,7 +726,8 @@ namespace CustomControls
                         }
                     }
                 }
-                else if ((int)m.WParam == 37 || (int)m.WParam == 39 || (int)m.WParam == 38 || (int)m.WParam == 40)
+                else if ((Keys)(int)m.WParam == Keys.Left || (Keys)(int)m.WParam == Keys.Right ||
+                         (Keys)(int)m.WParam == Keys.Up   || (Keys)(int)m.WParam == Keys.Down)
                 {
                     // If the grid itself has focus, the arrow key is swallowed. If a cell control
                     // has focus, the key is re-sent to the first TextBox among its direct
@@ -745,7 +746,6 @@ namespace CustomControls
                             {
                                 if (ci.Ctl.Focused || ci.Ctl.ContainsFocus)
                                 {
-                                    KeyEventArgs kea = new KeyEventArgs((Keys)(int)m.WParam);
                                     if (ci.Ctl.Controls.Count > 0)
                                     {
                                         foreach (Control c in ci.Ctl.Controls)
@@ -789,7 +789,7 @@ namespace CustomControls
 
             // 1st, if we're on a hkEllipsisControl we have some extra logic
             Control c   = GetControl(col, row);
-            hkEllipsisControl ec = (ec = c as hkEllipsisControl);
+            hkEllipsisControl ec = c as hkEllipsisControl;
             if (ec != null)
             {
                 // Inside an ellipsis control, Tab first goes from its editing child to its button,
@@ -881,7 +881,7 @@ namespace CustomControls
                 Control ctrl = GetControl(col, row);
                 if (ctrl is hkEllipsisControl)
                 {
-                    hkEllipsisControl ecl = (ecl = ctrl as hkEllipsisControl);
+                    hkEllipsisControl ecl = ctrl as hkEllipsisControl;
                     ecl.ChildButton.Focus();
                 }
             }
