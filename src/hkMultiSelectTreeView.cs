@@ -20,11 +20,12 @@ namespace CustomControls
     {
         /// <summary>
         /// One-shot flags for single-select mode: the first selection attempt colours the node and
-        /// sets m_didStep1, the next clears colour highlights from root nodes and sets m_didStep2,
-        /// and after that OnBeforeSelect leaves selection entirely to the base tree view.
+        /// sets m_didHiliteFirstNode, the next clears colour highlights from root nodes and sets
+        /// m_didUnhiliteNodes, and after that OnBeforeSelect leaves selection entirely to the base
+        /// tree view.
         /// </summary>
-        private bool m_didStep1;
-        private bool m_didStep2;
+        private bool m_didHiliteFirstNode;
+        private bool m_didUnhiliteNodes;
 
         /// <summary>
         /// Multi-select is on by default; toggling it only changes which store the selection
@@ -300,15 +301,15 @@ namespace CustomControls
 
             if (!m_enableMultiSelect)
             {
-                if (!m_didStep1 && e.Node != null)
+                if (!m_didHiliteFirstNode && e.Node != null)
                 {
                     HiliteNode(e.Node, true);
-                    m_didStep1 = true;
+                    m_didHiliteFirstNode = true;
                 }
-                else if (!m_didStep2 && e.Node != null)
+                else if (!m_didUnhiliteNodes && e.Node != null)
                 {
                     UnhiliteAnyNodes();
-                    m_didStep2 = true;
+                    m_didUnhiliteNodes = true;
                 }
                 // Returning without setting e.Cancel lets the native selection go ahead in
                 // single-select mode.
