@@ -107,8 +107,7 @@ namespace CustomControls
         {
             if (m_fixLastColumnOnFirstShow && this.Columns.Count > 0)
             {
-                int dummyScrollBarWidth = (m_useDummyScrollbar) ? m_dummyScrollBar.Width : 0;
-                int maxWidth     = Width - dummyScrollBarWidth;
+                int maxWidth     = Width - DummyScrollBarWidth;
                 int cidx         = Columns.Count - 1;
                 Rectangle rect   = this.GetColumnDisplayRectangle(cidx, false);
                 if (rect.X + rect.Width > maxWidth)
