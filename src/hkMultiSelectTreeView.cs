@@ -240,7 +240,7 @@ namespace CustomControls
             // is selected. Typing 'a' again finds no match after Avocado, so the search wraps back
             // to Apple.
             System.Collections.IEnumerator nodeEnum = Nodes.GetEnumerator();
-            bool stepOnce = true;
+            bool searchingForSelectedNode = true;
             bool done = false;
             TreeNode firstNode = null;
             while (nodeEnum.MoveNext())
@@ -251,7 +251,7 @@ namespace CustomControls
                 if ((nodeName.Length > 0) &&
                     (Char.ToLower(nodeName[0]) == Char.ToLower(e.KeyChar)))
                 {
-                    if (!stepOnce)
+                    if (!searchingForSelectedNode)
                     {
                         done = true;
                         SelectedNode = node;
@@ -268,10 +268,10 @@ namespace CustomControls
 
                 // With nothing selected this never fires, so the wrap-around picks the first
                 // matching root.
-                if (stepOnce && (node == SelectedNode))
+                if (searchingForSelectedNode && (node == SelectedNode))
                 {
                     // We've passed the item we're currently on.
-                    stepOnce = false;
+                    searchingForSelectedNode = false;
                 }
             }
 
@@ -350,8 +350,8 @@ namespace CustomControls
         /// Colours that mark selected nodes, taken from the system colours when the control is
         /// created.
         /// </summary>
-        private Color m_backColor = SystemColors.Highlight;
-        private Color m_foreColor = SystemColors.HighlightText;
+        private Color m_hiliteBackColor = SystemColors.Highlight;
+        private Color m_hiliteForeColor = SystemColors.HighlightText;
 
         /// <summary>
         /// Walks root nodes only and resets every one whose colours equal the system highlight
@@ -383,13 +383,13 @@ namespace CustomControls
 
             if (hilite)
             {
-                if (n.BackColor != m_backColor)
+                if (n.BackColor != m_hiliteBackColor)
                 {
-                    n.BackColor = m_backColor;
+                    n.BackColor = m_hiliteBackColor;
                 }
-                if (n.ForeColor != m_foreColor)
+                if (n.ForeColor != m_hiliteForeColor)
                 {
-                    n.ForeColor = m_foreColor;
+                    n.ForeColor = m_hiliteForeColor;
                 }
             }
             else
