@@ -313,8 +313,8 @@ namespace CustomControls
             Items.Add("item10");
             Items.Add("item11");
 
-            Font font1 = new Font("Microsoft Sans Serif", 9, FontStyle.Regular, GraphicsUnit.Point, (byte)(0));
-            Font font2 = new Font("Microsoft Sans Serif", 8, FontStyle.Regular, GraphicsUnit.Point, (byte)(0));
+            Font cellFont = new Font("Microsoft Sans Serif", 9, FontStyle.Regular, GraphicsUnit.Point, 0);
+            Font comboFont = new Font("Microsoft Sans Serif", 8, FontStyle.Regular, GraphicsUnit.Point, 0);
             // Rows 0 to 3 get a text box in column 0, a numeric box in column 1, a button in
             // column 2 and a two-entry drop-down list in column 3; the other seven of the eleven
             // rows get none.
@@ -323,16 +323,16 @@ namespace CustomControls
                 AddControl(new Button(), 2, i);
 
                 NumericUpDown num = new NumericUpDown();
-                num.Font = font1;
+                num.Font = cellFont;
                 AddControl(num, 1, i);
 
                 TextBox text = new TextBox();
-                text.Font = font1;
+                text.Font = cellFont;
                 AddControl(text, 0, i);
 
                 ComboBox cb = new ComboBox();
                 cb.DropDownStyle = ComboBoxStyle.DropDownList;
-                cb.Font = font2;
+                cb.Font = comboFont;
                 cb.ItemHeight = 15;
                 cb.Items.Add("One");
                 cb.Items.Add("Two");
