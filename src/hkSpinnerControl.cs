@@ -676,7 +676,7 @@ namespace CustomControls
             // sens is pixels per unit of value; Ctrl divides it by 10 so the value moves faster,
             // and Alt multiplies it by 10. Only an exact single modifier counts, so Ctrl+Alt uses
             // the plain setting.
-            decimal sens = 1.0m;
+            decimal sens;
             if (ModifierKeys == Keys.Control)
                 sens = m_sensitivity / 10;
             else if (ModifierKeys == Keys.Alt)
