@@ -657,7 +657,8 @@ namespace CustomControls
         {
             if (m.Msg == WM_KEYDOWN)
             {
-                if ((Keys)(int)m.WParam == Keys.Tab)
+                Keys key = (Keys)(int)m.WParam;
+                if (key == Keys.Tab)
                 {
                     if (Focused)
                     {
@@ -694,17 +695,17 @@ namespace CustomControls
                         return true;
                     }
                 }
-                else if ((Keys)(int)m.WParam == Keys.PageDown)
+                else if (key == Keys.PageDown)
                 {
                     // Consumed whenever a current cell is found, even when no other row qualifies
                     // and the move lands back on the starting cell.
                     return MoveToNextRow(false);
                 }
-                else if ((Keys)(int)m.WParam == Keys.PageUp)
+                else if (key == Keys.PageUp)
                 {
                     return MoveToNextRow(true);
                 }
-                else if ((Keys)(int)m.WParam == Keys.Enter) // toggle checkboxes
+                else if (key == Keys.Enter) // toggle checkboxes
                 {
                     if (DoWeHaveTheFocus())
                     {
@@ -725,8 +726,7 @@ namespace CustomControls
                         }
                     }
                 }
-                else if ((Keys)(int)m.WParam == Keys.Left || (Keys)(int)m.WParam == Keys.Right ||
-                         (Keys)(int)m.WParam == Keys.Up   || (Keys)(int)m.WParam == Keys.Down)
+                else if (key == Keys.Left || key == Keys.Right || key == Keys.Up || key == Keys.Down)
                 {
                     // If the grid itself has focus, the arrow key is swallowed. If a cell control
                     // has focus, the key is re-sent to the first TextBox among its direct
